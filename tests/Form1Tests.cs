@@ -127,7 +127,13 @@ namespace WindowsFormsApplication1.Tests
 
         static void Reply(DialogResult result)
         {
-            Answer(f => f.GetType().Name == "MessageBoxForm" && (f.DialogResult = result) == result);
+            Answer(f =>
+            {
+                if (f.GetType().Name != "MessageBoxForm")
+                    return false;
+                f.DialogResult = result;
+                return true;
+            });
         }
 
         static IEnumerable<Control> All(Control parent)
