@@ -254,7 +254,7 @@ namespace WindowsFormsApplication1.Tests
             }
             Assert.IsTrue(form.textBox1.Multiline);
             Assert.AreEqual(1, form.textBox1.Lines.Count(l => l.Length > 0));
-            Assert.AreEqual(form.textBox1.Lines[0] + Environment.NewLine, Log);
+            Assert.AreEqual(form.textBox1.Lines[0] + NL, Log);
         }
 
         [Test]
