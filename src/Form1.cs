@@ -205,6 +205,7 @@ namespace WindowsFormsApplication1
             {
                 tb1_settext(LocRM.GetString("notfound"));
                 tb1_settext(Environment.NewLine);
+                sender.Close();
                 label1.ForeColor = Color.Red;
                 button3_ctrl(true);
                 return;
@@ -294,7 +295,8 @@ namespace WindowsFormsApplication1
                 tb1_settext(LocRM.GetString("cerror"));
                 tb1_settext(Environment.NewLine);
                 sender.Close();
-                pb_visible(true);
+                srom.Close();
+                pb_visible(false);
                 button2_ctrl(true);
                 button3_ctrl(true);
                 button4_ctrl(true);
@@ -377,7 +379,8 @@ namespace WindowsFormsApplication1
                     tb1_settext(LocRM.GetString("cerror"));
                     tb1_settext(Environment.NewLine);
                     sender.Close();
-                    pb_visible(true);
+                    srom.Close();
+                    pb_visible(false);
                     button2_ctrl(true);
                     button3_ctrl(true);
                     button4_ctrl(true);
@@ -418,7 +421,8 @@ namespace WindowsFormsApplication1
                     tb1_settext(Environment.NewLine);
                     sender.Shutdown(SocketShutdown.Both);
                     sender.Close();
-                    pb_visible(true);
+                    srom.Close();
+                    pb_visible(false);
                     button2_ctrl(true);
                     button3_ctrl(true);
                     button4_ctrl(true);
@@ -506,6 +510,10 @@ namespace WindowsFormsApplication1
                     textBox1.Text += Environment.NewLine;
                     label2.ForeColor = Color.Red;
                     return;
+                }
+                finally
+                {
+                    srom.Close();
                 }
                 
                 if (checkBox2.Checked)

@@ -175,7 +175,6 @@ namespace WindowsFormsApplication1.Tests
         /// <summary>Writes a .rom of <paramref name="words"/> data lines, then <paramref name="last"/>, and chooses it.</summary>
         string Choose(int words, string last)
         {
-            // A new name each time: the program keeps the files it reads open.
             var path = rom = Path.Combine(Path.GetTempPath(), "test" + ++roms + ".rom");
             File.WriteAllLines(path, Enumerable.Range(0, words).Select(n => string.Format("{0:X6}:{1:X4}", n, Word(n)))
                 .Concat(last == null ? new string[0] : new[] { last }));
