@@ -99,6 +99,16 @@ namespace WindowsFormsApplication1
             { this.linkLabel1.Enabled = state; }
         }
 
+        void label1_color(Color color)
+        {
+            if (label1.InvokeRequired)
+            {
+                label1.Invoke(new Action<Color>(s => label1.ForeColor = s), color);
+            }
+            else
+            { this.label1.ForeColor = color; }
+        }
+
         /// <summary>
         /// Every background progress message goes through this box, so it must exist before either
         /// task starts.
@@ -195,9 +205,9 @@ namespace WindowsFormsApplication1
             {
                 tb1_settext(LocRM.GetString("wrongip"));
                 tb1_settext(Environment.NewLine);
-                // label1 belongs to the form thread but is set here directly from the task. Its
-                // colour is the device-reachable flag that the enable check reads.
-                label1.ForeColor = Color.Red;
+                // label1's colour is the device-reachable flag that the enable check reads. It is
+                // set on the form thread, which owns the label.
+                label1_color(Color.Red);
                 button3_ctrl(true);
                 return;
             }
@@ -206,11 +216,11 @@ namespace WindowsFormsApplication1
                 tb1_settext(LocRM.GetString("notfound"));
                 tb1_settext(Environment.NewLine);
                 sender.Close();
-                label1.ForeColor = Color.Red;
+                label1_color(Color.Red);
                 button3_ctrl(true);
                 return;
             }
-            label1.ForeColor = Color.Green;
+            label1_color(Color.Green);
             tb1_settext(LocRM.GetString("connected"));
             tb1_settext(Environment.NewLine);
             // The enable rule is that the device must be reachable (label1 green), the file must

@@ -151,8 +151,17 @@ namespace WindowsFormsApplication1.Tests
         {
             for (int i = 0; i < 4; i++)
                 Get<TextBox>("ipbox" + (i + 1)).Text = octets[i];
-            Call("button3_Click");
-            Until(() => Get<Button>("button3").Enabled);
+            // As Windows does under a debugger: the check's task may touch no control's handle.
+            Control.CheckForIllegalCrossThreadCalls = true;
+            try
+            {
+                Call("button3_Click");
+                Until(() => Get<Button>("button3").Enabled);
+            }
+            finally
+            {
+                Control.CheckForIllegalCrossThreadCalls = false;
+            }
         }
 
         void CheckDevice()
