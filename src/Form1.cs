@@ -637,7 +637,7 @@ namespace WindowsFormsApplication1
                 }
             }
 
-            catch (FormatException)
+            catch (Exception ex) when (ex is FormatException || ex is OverflowException)
             {
                 textBox1.Text += LocRM.GetString("wipf");
                 textBox1.Text += Environment.NewLine;
@@ -668,7 +668,7 @@ namespace WindowsFormsApplication1
                 }
             }
 
-            catch (FormatException)
+            catch (Exception ex) when (ex is FormatException || ex is OverflowException)
             {
                 textBox1.Text += LocRM.GetString("wipf");
                 textBox1.Text += Environment.NewLine;

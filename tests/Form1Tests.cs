@@ -301,6 +301,7 @@ namespace WindowsFormsApplication1.Tests
                 new[] { "0", "0", "0", "2" },
                 new[] { "127", "0", "0", "255" },
                 new[] { "127", "a", "0", "2" },
+                new[] { "3000000000", "0", "0", "2" },
             };
             foreach (var octets in wrong)
             {
