@@ -270,7 +270,25 @@ namespace WindowsFormsApplication1
             filename = dialog.FileName;
             // Each line of the file is assumed to carry a 4-hex-digit word starting at offset 7,
             // and each line yields one 16-bit word.
-            StreamReader srom = new StreamReader(filename);
+            StreamReader srom;
+            try
+            {
+                srom = new StreamReader(filename);
+            }
+            catch (Exception)
+            {
+                tb1_settext(filename);
+                tb1_settext(LocRM.GetString("rerror"));
+                tb1_settext(Environment.NewLine);
+                sender.Close();
+                button2_ctrl(true);
+                button3_ctrl(true);
+                button4_ctrl(true);
+                cb2_ctrl(true);
+                cb3_ctrl(true);
+                link_ctrl(true);
+                return;
+            }
             tb1_settext(LocRM.GetString("flash"));
             tb1_settext(filename);
             tb1_settext(Environment.NewLine);
@@ -349,7 +367,9 @@ namespace WindowsFormsApplication1
                 tempstr = "";
                 // k starts at 10 and advances by 2 per line, so at most 64 lines fit before it
                 // reaches 138. tmp stops reading at romsize even if the file holds more lines,
-                // such as a trailing header.
+                // such as a trailing header. A line too short or not hex stops the transfer.
+                try
+                {
                 while ((k < 138) && !srom.EndOfStream && (tmp > 0))
                 {
                     tempstr = srom.ReadLine();
@@ -362,6 +382,23 @@ namespace WindowsFormsApplication1
                     packet[k] = Convert.ToByte(tempstr.Remove(2, 2), 16);
                     k++;
                     tmp--;
+                }
+                }
+                catch (Exception)
+                {
+                    tb1_settext(filename);
+                    tb1_settext(LocRM.GetString("rerror"));
+                    tb1_settext(Environment.NewLine);
+                    sender.Close();
+                    srom.Close();
+                    pb_visible(false);
+                    button2_ctrl(true);
+                    button3_ctrl(true);
+                    button4_ctrl(true);
+                    cb2_ctrl(true);
+                    cb3_ctrl(true);
+                    link_ctrl(true);
+                    return;
                 }
                 
                 k = 10;

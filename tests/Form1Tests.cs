@@ -204,7 +204,7 @@ namespace WindowsFormsApplication1.Tests
         void Flash()
         {
             Call("button2_Click");
-            Until(() => Log.EndsWith(Say("ready") + NL) || Log.EndsWith(Say("cerror") + NL));
+            Until(() => new[] { "ready", "cerror", "rerror" }.Any(key => Log.EndsWith(Say(key) + NL)));
             Until(() => form.Controls["linkLabel1"].Enabled);
         }
 
@@ -371,15 +371,30 @@ namespace WindowsFormsApplication1.Tests
         }
 
         [Test]
-        public void ARefusedConnectionWhileFlashingUnlocksEveryControl()
+        public void AFailedFlashUnlocksEveryControl()
         {
             Accept();
             CheckDevice();
-            Choose(3, Header + " 2.5");
+            Reply(DialogResult.Yes);
+            Get<CheckBox>("checkBox2").Checked = false;
+            Choose(3, "12");
+            Flash();
+            StringAssert.EndsWith(Say("flashing") + NL + rom + Say("rerror") + NL, Log, "a line too short for a word");
+            Assert.IsTrue(All(form).All(c => c.Enabled), "unlocked after a bad line");
+            Until(() => device.Received.Count == 2);
+            Assert.AreEqual(0, device.Received[1].Length, "the connection is closed");
+
+            Choose(3, null);
+            File.Delete(rom);
+            Flash();
+            StringAssert.EndsWith(Say("notchecked") + NL + rom + Say("rerror") + NL, Log, "the file is gone");
+            Assert.IsTrue(All(form).All(c => c.Enabled), "unlocked after a file that cannot be opened");
+
+            Choose(3, null);
             device.Dispose();
             Flash();
             StringAssert.EndsWith(Say("connecting") + NL + Say("cerror") + NL, Log);
-            Assert.IsTrue(All(form).All(c => c.Enabled), "every control unlocked");
+            Assert.IsTrue(All(form).All(c => c.Enabled), "unlocked after a refused connection");
         }
 
         [Test]
