@@ -132,14 +132,14 @@ namespace WindowsFormsApplication1
         }
 
         /// <summary>
-        /// The pb_ helpers test button2 for InvokeRequired but invoke on progressBar1. This works
-        /// because both controls belong to the same form thread.
+        /// The pb_ helpers test and invoke on button2, which belongs to the same form thread:
+        /// progressBar1 starts hidden, with no handle to invoke on, and must not get one on a task.
         /// </summary>
         void pb_visible(bool state)
         {
             if (button2.InvokeRequired)
             {
-                progressBar1.Invoke(new Action<bool>(s => progressBar1.Visible = s), state);
+                button2.Invoke(new Action<bool>(s => progressBar1.Visible = s), state);
             }
             else
             { this.progressBar1.Visible = state; }
@@ -149,7 +149,7 @@ namespace WindowsFormsApplication1
         {
             if (button2.InvokeRequired)
             {
-                progressBar1.Invoke(new Action<int>(s => progressBar1.Maximum = s), max);
+                button2.Invoke(new Action<int>(s => progressBar1.Maximum = s), max);
             }
             else
             { this.progressBar1.Maximum = max; }
@@ -159,7 +159,7 @@ namespace WindowsFormsApplication1
         {
             if (button2.InvokeRequired)
             {
-                progressBar1.Invoke(new Action<int>(s => progressBar1.Value = s), value);
+                button2.Invoke(new Action<int>(s => progressBar1.Value = s), value);
             }
             else
             { this.progressBar1.Value = value; }

@@ -25,6 +25,8 @@ namespace WindowsFormsApplication1.Tests
         [SetUp]
         public void Start()
         {
+            // As Windows does under a debugger: a task may touch no control's handle.
+            Control.CheckForIllegalCrossThreadCalls = true;
             // As Program.Main does, less the message loop: the tests pump it themselves.
             form = new Form1();
             form.Show();
@@ -35,6 +37,7 @@ namespace WindowsFormsApplication1.Tests
         public void Stop()
         {
             form.Dispose();
+            Control.CheckForIllegalCrossThreadCalls = false;
             if (device != null)
                 device.Dispose();
             device = null;
@@ -151,17 +154,8 @@ namespace WindowsFormsApplication1.Tests
         {
             for (int i = 0; i < 4; i++)
                 Get<TextBox>("ipbox" + (i + 1)).Text = octets[i];
-            // As Windows does under a debugger: the check's task may touch no control's handle.
-            Control.CheckForIllegalCrossThreadCalls = true;
-            try
-            {
-                Call("button3_Click");
-                Until(() => Get<Button>("button3").Enabled);
-            }
-            finally
-            {
-                Control.CheckForIllegalCrossThreadCalls = false;
-            }
+            Call("button3_Click");
+            Until(() => Get<Button>("button3").Enabled);
         }
 
         void CheckDevice()
