@@ -531,7 +531,19 @@ namespace WindowsFormsApplication1
             {
                 filename = dialog.FileName;
                 FileInfo info = new FileInfo(filename);
-                StreamReader srom = new StreamReader(filename);
+                StreamReader srom;
+                try
+                {
+                    srom = new StreamReader(filename);
+                }
+                catch (Exception)
+                {
+                    textBox1.Text += filename;
+                    textBox1.Text += LocRM.GetString("rerror");
+                    textBox1.Text += Environment.NewLine;
+                    label2.ForeColor = Color.Red;
+                    return;
+                }
                 textBox6.Text = Path.GetFileName(dialog.FileName);
                 textBox1.Text += filename;
                 label2.ForeColor = Color.Green;

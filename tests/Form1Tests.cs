@@ -181,6 +181,12 @@ namespace WindowsFormsApplication1.Tests
             var path = rom = Path.Combine(Path.GetTempPath(), "test" + ++roms + ".rom");
             File.WriteAllLines(path, Enumerable.Range(0, words).Select(n => string.Format("{0:X6}:{1:X4}", n, Word(n)))
                 .Concat(last == null ? new string[0] : new[] { last }));
+            Pick(path);
+            return path;
+        }
+
+        void Pick(string path)
+        {
             Answer(f =>
             {
                 var name = All(f).OfType<ComboBox>().FirstOrDefault(c => !c.Text.Contains("*.rom"));
@@ -192,7 +198,6 @@ namespace WindowsFormsApplication1.Tests
                 return true;
             });
             Call("button4_Click");
-            return path;
         }
 
         void Flash()
@@ -325,6 +330,10 @@ namespace WindowsFormsApplication1.Tests
             StringAssert.EndsWith(path + Say("loaded") + NL + Say("version") + "2.5" + NL, Log);
             Assert.AreEqual(Color.Green, Get<Label>("label2").ForeColor);
             Assert.AreEqual(3, Romsize, "the header line is not counted");
+            using (File.Open(path, FileMode.Open, FileAccess.Read, FileShare.None))
+                Pick(path);
+            StringAssert.EndsWith(path + Say("rerror") + NL, Log, "a file that another program holds");
+            Assert.AreEqual(Color.Red, Get<Label>("label2").ForeColor);
         }
 
         [Test]
