@@ -249,7 +249,7 @@ namespace WindowsFormsApplication1
             int j = 8;
             int k = 10;
             byte b = 1;
-            int md5 = 0;
+            int checksum = 0;
             int tmp = romsize;
             int romsizetmp = romsize;
             int q = 0;
@@ -412,11 +412,11 @@ namespace WindowsFormsApplication1
                 // 16 bits.
                 for (q = 8; q < 138; q++)
                 {
-                    md5 += packet[q];
+                    checksum += packet[q];
                 }
                 q = 0;
-                packet[138] = (byte)(md5 >> 8);
-                packet[139] = (byte)(md5);
+                packet[138] = (byte)(checksum >> 8);
+                packet[139] = (byte)(checksum);
                 try
                 {
                     sender.Send(packet, 0, packet.Length, SocketFlags.None);
@@ -440,7 +440,7 @@ namespace WindowsFormsApplication1
                 romsizetmp--;
                 i++;
                 // The checksum must restart at zero for each packet.
-                md5 = 0;
+                checksum = 0;
                 pb_value(i);
                 // This paces the packets so the device can keep up. It is an unconfirmed delay,
                 // and no reply is read.
