@@ -171,7 +171,7 @@ namespace WindowsFormsApplication1
             this.textBox1.Text = "Mini-Monster Flasher 1.2" + Environment.NewLine;
         }
 
-        private string tempstr = "";
+        private string line = "";
         /// <summary>
         /// Packet layout is 140 bytes: byte 0 is the command, bytes 1-7 are the mode marker, bytes
         /// 8-9 are the block index (high byte first), bytes 10-137 are 64 data words, and bytes
@@ -250,8 +250,8 @@ namespace WindowsFormsApplication1
             int k = 10;
             byte b = 1;
             int checksum = 0;
-            int tmp = romsize;
-            int romsizetmp = romsize;
+            int wordsleft = romsize;
+            int blocks = romsize;
             int q = 0;
             
             // Every control that could start another transfer or change the mode is locked until
@@ -341,19 +341,19 @@ namespace WindowsFormsApplication1
 
             // Computes the packet count by rounding up to whole 64-word blocks. For example, 130
             // words gives 130/64 = 2 with a remainder, so 3 packets.
-            if (romsizetmp % 64 > 0)
+            if (blocks % 64 > 0)
             {
-                romsizetmp = romsizetmp / 64 + 1;
+                blocks = blocks / 64 + 1;
             }
             else
             {
-                romsizetmp = romsizetmp / 64;
+                blocks = blocks / 64;
             }
-            pb_max(romsizetmp);
+            pb_max(blocks);
 
             tb1_settext(LocRM.GetString("flashing"));
             tb1_settext(Environment.NewLine);
-            while (romsizetmp > 0)
+            while (blocks > 0)
             {
 
                 // Pads the whole payload with 0xFF so the last, short block carries 0xFF in its
@@ -364,24 +364,25 @@ namespace WindowsFormsApplication1
                     j++;
                 }
                 j = 8;
-                tempstr = "";
+                line = "";
                 // k starts at 10 and advances by 2 per line, so at most 64 lines fit before it
-                // reaches 138. tmp stops reading at romsize even if the file holds more lines,
-                // such as a trailing header. A line too short or not hex stops the transfer.
+                // reaches 138. wordsleft stops reading at romsize even if the file holds more
+                // lines, such as a trailing header. A line too short or not hex stops the
+                // transfer.
                 try
                 {
-                while ((k < 138) && !srom.EndOfStream && (tmp > 0))
+                while ((k < 138) && !srom.EndOfStream && (wordsleft > 0))
                 {
-                    tempstr = srom.ReadLine();
-                    tempstr = (tempstr.Remove(0, 7));
+                    line = srom.ReadLine();
+                    line = (line.Remove(0, 7));
                     // Removing the first 2 of the 4 hex digits leaves the low byte, which goes
                     // first. Removing the last 2 leaves the high byte, so each word is stored
                     // little-endian.
-                    packet[k] = Convert.ToByte(tempstr.Remove(0, 2), 16);
+                    packet[k] = Convert.ToByte(line.Remove(0, 2), 16);
                     k++;
-                    packet[k] = Convert.ToByte(tempstr.Remove(2, 2), 16);
+                    packet[k] = Convert.ToByte(line.Remove(2, 2), 16);
                     k++;
-                    tmp--;
+                    wordsleft--;
                 }
                 }
                 catch (Exception)
@@ -437,7 +438,7 @@ namespace WindowsFormsApplication1
                     
                     return;
                 }
-                romsizetmp--;
+                blocks--;
                 i++;
                 // The checksum must restart at zero for each packet.
                 checksum = 0;
@@ -522,7 +523,7 @@ namespace WindowsFormsApplication1
         /// </summary>
         private void button4_Click(object sender, EventArgs e)
         {
-            string tempstr = "";
+            string line = "";
             string header = "";
             dialog.RestoreDirectory = false;
             dialog.Filter = "MiMo Firmware (*.rom)|*.rom";
@@ -553,7 +554,7 @@ namespace WindowsFormsApplication1
                     while (!srom.EndOfStream)
                     {
                         romsize++;
-                        tempstr = srom.ReadLine();
+                        line = srom.ReadLine();
                     }
                 }
                 catch (ObjectDisposedException)
@@ -580,8 +581,8 @@ namespace WindowsFormsApplication1
                     try
                     {
                     // Remove(12) throws if the last line is 12 characters or shorter. An empty
-                    // file leaves tempstr empty, so it is reported as not firmware.
-                    header = tempstr.Remove(12);
+                    // file leaves line empty, so it is reported as not firmware.
+                    header = line.Remove(12);
                     } 
                     catch (ArgumentOutOfRangeException)
                     {
@@ -596,7 +597,7 @@ namespace WindowsFormsApplication1
                         textBox1.Text += LocRM.GetString("loaded");
                         textBox1.Text += Environment.NewLine;
                         textBox1.Text += LocRM.GetString("version");
-                        textBox1.Text += tempstr.Remove(0, 13);
+                        textBox1.Text += line.Remove(0, 13);
                         textBox1.Text += Environment.NewLine;
                         label2.ForeColor = Color.Green;
                     }
@@ -614,7 +615,7 @@ namespace WindowsFormsApplication1
                 {
                     try
                     {
-                        header = tempstr.Remove(12);
+                        header = line.Remove(12);
                     }
                     catch (ArgumentOutOfRangeException)
                     {
@@ -627,7 +628,7 @@ namespace WindowsFormsApplication1
                         textBox1.Text += LocRM.GetString("notchecked2");
                         textBox1.Text += Environment.NewLine;
                         textBox1.Text += LocRM.GetString("version");
-                        textBox1.Text += tempstr.Remove(0, 13);
+                        textBox1.Text += line.Remove(0, 13);
                         textBox1.Text += Environment.NewLine;
                         label2.ForeColor = Color.Green;
                         romsize--;
