@@ -358,7 +358,7 @@ namespace WindowsFormsApplication1
 
                 // Pads the whole payload with 0xFF so the last, short block carries 0xFF in its
                 // unused words.
-                while (j < 140)
+                while (j < packet.Length)
                 {
                     packet[j] = 255;
                     j++;
@@ -451,7 +451,7 @@ namespace WindowsFormsApplication1
             // 0xFFFF. This index marks the end of the transfer, so it must stay outside the range
             // of real block numbers.
             j = 8;
-            while (j < 140)
+            while (j < packet.Length)
             {
                 packet[j] = 100;
                 j++;
